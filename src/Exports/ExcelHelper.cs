@@ -58,7 +58,7 @@ namespace Zalvotia.Abp.ExcelTool.Exports
             {
                 // The second argument keeps the MemoryStream open so ToArray can still read it
                 // afterwards.
-                workbook.Write(ms,false);
+                workbook.Write(ms,true);
                 ms.Seek(0, SeekOrigin.Begin);
                 var data = ms.ToArray();
                 ms.Close();
