@@ -18,7 +18,7 @@ namespace Zalvotia.Abp.ExcelTool.Tests
             new object[] { 2L, null, 3m },
         };
 
-        // Row r of the block: "a", 1, 1.5 are string, numeric, numeric; 2L and 3m become text.
+        // Checks Rows at the block: int and double are numeric, long and decimal text, null unset.
         private static void AssertBlock(ISheet sheet, int beginRow, int beginCol)
         {
             var first = sheet.GetRow(beginRow);
