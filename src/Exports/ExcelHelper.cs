@@ -19,7 +19,7 @@ namespace Zalvotia.Abp.ExcelTool.Exports
             var workbook = new NPOI.XSSF.UserModel.XSSFWorkbook(file);
             var sheet = workbook.GetSheetAt(sheetIndex);
             //复制一行作为模版行
-            var templetRow = sheet.CreateRow(beginRow);
+            var templetRow = sheet.GetRow(beginRow) ?? sheet.CreateRow(beginRow);
             // Starts at 1 because offset 0 is the template row itself; each copy lands at beginRow
             // + i.
             for (int i = 1; i < rowCount; i++)
@@ -29,8 +29,8 @@ namespace Zalvotia.Abp.ExcelTool.Exports
             //设置数据行
             for (int i = 0; i < rowCount; i++)
             {
-                // Each row is created afresh at the target index before its cells are written.
-                var row = sheet.CreateRow(i + beginRow);
+                // Reuses the template row and its copies, so their styles stay.
+                var row = sheet.GetRow(i + beginRow);
                 for (int j = 0; j < colCount; j++)
                 {
                     var value = cellValueCallback(i, j);
@@ -40,16 +40,17 @@ namespace Zalvotia.Abp.ExcelTool.Exports
                     // numeric cells. Long, decimal, DateTime and the rest are written as
                     // ToString() text.
                     string typeName = value.GetType().Name;
+                    var cell = row.GetCell(j + beginCol) ?? row.CreateCell(j + beginCol);
                     switch (typeName)
                     {
                         case "Int32":
-                            row.CreateCell(j + beginCol).SetCellValue(Convert.ToInt32(value));
+                            cell.SetCellValue(Convert.ToInt32(value));
                             break;
                         case "Double":
-                            row.CreateCell(j + beginCol).SetCellValue(Convert.ToDouble(value));
+                            cell.SetCellValue(Convert.ToDouble(value));
                             break;
                         default:
-                            row.CreateCell(j + beginCol).SetCellValue(value.ToString());
+                            cell.SetCellValue(value.ToString());
                             break;
                     }
                 }
@@ -89,8 +90,9 @@ namespace Zalvotia.Abp.ExcelTool.Exports
             cellStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
             cell.CellStyle = cellStyle;
             // Merges the title across every header column, so its centring spans the whole table
-            // width.
-            sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(0, 0, 0, columns.Count - 1));
+            // width; a single column needs no merge.
+            if (columns.Count > 1)
+                sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(0, 0, 0, columns.Count - 1));
 
             var cellTitleStyle = (NPOI.HSSF.UserModel.HSSFCellStyle)workbook.CreateCellStyle();
             cellTitleStyle.BorderTop = NPOI.SS.UserModel.BorderStyle.Thin;

@@ -50,6 +50,10 @@ namespace Zalvotia.Abp.ExcelTool.Tests
             AssertBlock(sheet, 2, 0);
             Assert.Equal(BorderStyle.Thin, sheet.GetRow(3).GetCell(2).CellStyle.BorderBottom);
             Assert.Equal("after", sheet.GetRow(9).GetCell(0).StringCellValue);
+
+            // A single column has no title to merge across.
+            var single = await ExcelHelper.GetExportDataAsync("One", columns.Take(1).ToList(), 1, (i, j) => "v");
+            Assert.Equal("v", WorkbookFactory.Create(new MemoryStream(single)).GetSheetAt(0).GetRow(2).GetCell(0).StringCellValue);
         }
 
         [Fact]
@@ -60,7 +64,9 @@ namespace Zalvotia.Abp.ExcelTool.Tests
             {
                 var s = template.CreateSheet();
                 s.CreateRow(0).CreateCell(1).SetCellValue("Head");
-                s.CreateRow(1);
+                var thick = template.CreateCellStyle();
+                thick.BorderBottom = BorderStyle.Thick;
+                s.CreateRow(1).CreateCell(1).CellStyle = thick;
                 s.CreateRow(2).CreateCell(1).SetCellValue("Total");
                 using var fs = File.Create(path);
                 template.Write(fs);
@@ -74,6 +80,7 @@ namespace Zalvotia.Abp.ExcelTool.Tests
                 Assert.Equal("Head", sheet.GetRow(0).GetCell(1).StringCellValue);
                 AssertBlock(sheet, 1, 1);
                 Assert.Equal("z", sheet.GetRow(3).GetCell(3).StringCellValue);
+                Assert.Equal(BorderStyle.Thick, sheet.GetRow(2).GetCell(1).CellStyle.BorderBottom);
                 Assert.Equal("Total", sheet.GetRow(4).GetCell(1).StringCellValue);
             }
             finally
