@@ -19,12 +19,12 @@ namespace Zalvotia.Abp.ExcelTool.Exports
             var workbook = new NPOI.XSSF.UserModel.XSSFWorkbook(file);
             var sheet = workbook.GetSheetAt(sheetIndex);
             //复制一行作为模版行
-            var templetRow = sheet.GetRow(beginRow) ?? sheet.CreateRow(beginRow);
+            var templateRow = sheet.GetRow(beginRow) ?? sheet.CreateRow(beginRow);
             // Starts at 1 because offset 0 is the template row itself; each copy lands at beginRow
             // + i.
             for (int i = 1; i < rowCount; i++)
             {
-                templetRow.CopyRowTo(i + beginRow);
+                templateRow.CopyRowTo(i + beginRow);
             }
             //设置数据行
             for (int i = 0; i < rowCount; i++)
