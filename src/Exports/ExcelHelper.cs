@@ -82,7 +82,7 @@ namespace Zalvotia.Abp.ExcelTool.Exports
             var row = sheet.CreateRow(0);
             var cell = row.CreateCell(0);
             cell.SetCellValue(title);
-            var cellStyle = (NPOI.HSSF.UserModel.HSSFCellStyle)workbook.CreateCellStyle();
+            var cellStyle = workbook.CreateCellStyle();
             var font = workbook.CreateFont();
             // Font height is in twentieths of a point, so 340 gives a 17 pt title.
             font.FontHeight = 340;
@@ -94,7 +94,7 @@ namespace Zalvotia.Abp.ExcelTool.Exports
             if (columns.Count > 1)
                 sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(0, 0, 0, columns.Count - 1));
 
-            var cellTitleStyle = (NPOI.HSSF.UserModel.HSSFCellStyle)workbook.CreateCellStyle();
+            var cellTitleStyle = workbook.CreateCellStyle();
             cellTitleStyle.BorderTop = NPOI.SS.UserModel.BorderStyle.Thin;
             cellTitleStyle.BorderRight = NPOI.SS.UserModel.BorderStyle.Thin;
             cellTitleStyle.BorderBottom = NPOI.SS.UserModel.BorderStyle.Thin;
