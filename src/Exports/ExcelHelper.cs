@@ -106,9 +106,9 @@ namespace Zalvotia.Abp.ExcelTool.Exports
             for (int i = 0; i < columns.Count; i++)
             {
                 var column = columns[i];
-                var dataCell = columnHeader.CreateCell(i);
-                dataCell.SetCellValue(column.Title);
-                dataCell.CellStyle = cellTitleStyle;
+                var headerCell = columnHeader.CreateCell(i);
+                headerCell.SetCellValue(column.Title);
+                headerCell.CellStyle = cellTitleStyle;
                 // Width is in 1/256 of a character, so Width 10 gives 5000, about 19.5 characters.
                 sheet.SetColumnWidth(i, column.Width * 500);
             }
@@ -125,22 +125,22 @@ namespace Zalvotia.Abp.ExcelTool.Exports
                         continue;
 
                     string typeName = value.GetType().Name;
-                    var cell2 = dataRow.CreateCell(j + beginCol);
+                    var dataCell = dataRow.CreateCell(j + beginCol);
                     switch (typeName)
                     {
                         case "Int32":
-                            cell2.SetCellValue(Convert.ToInt32(value));
+                            dataCell.SetCellValue(Convert.ToInt32(value));
                             break;
                         case "Double":
-                            cell2.SetCellValue(Convert.ToDouble(value));
+                            dataCell.SetCellValue(Convert.ToDouble(value));
                             break;
                         default:
-                            cell2.SetCellValue(value.ToString());
+                            dataCell.SetCellValue(value.ToString());
                             break;
                     }
                     // Data cells reuse the header style, so every populated cell gets thin
                     // borders.
-                    cell2.CellStyle = cellTitleStyle;
+                    dataCell.CellStyle = cellTitleStyle;
                 }
 
             }
