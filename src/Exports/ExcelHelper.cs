@@ -39,9 +39,8 @@ namespace Zalvotia.Abp.ExcelTool.Exports
                     // Dispatch is on the exact runtime type name, so only int and double become
                     // numeric cells. Long, decimal, DateTime and the rest are written as
                     // ToString() text.
-                    string typeName = value.GetType().Name;
                     var cell = row.GetCell(j + beginCol) ?? row.CreateCell(j + beginCol);
-                    switch (typeName)
+                    switch (value.GetType().Name)
                     {
                         case "Int32":
                             cell.SetCellValue(Convert.ToInt32(value));
@@ -124,9 +123,8 @@ namespace Zalvotia.Abp.ExcelTool.Exports
                     if (value == null)
                         continue;
 
-                    string typeName = value.GetType().Name;
                     var dataCell = dataRow.CreateCell(j + beginCol);
-                    switch (typeName)
+                    switch (value.GetType().Name)
                     {
                         case "Int32":
                             dataCell.SetCellValue(Convert.ToInt32(value));
